@@ -11,13 +11,11 @@ namespace Grasshopper
     public static event Action<GH_Canvas> CanvasCreated;
 
     /// <summary>The host opens a canvas, which raises CanvasCreated.</summary>
-    public static GH_Canvas OpenCanvas()
+    public static void OpenCanvas()
     {
-      var canvas = new GH_Canvas();
       var created = CanvasCreated;
       if (created != null)
-        created(canvas);
-      return canvas;
+        created(new GH_Canvas());
     }
   }
 }
