@@ -42,12 +42,11 @@ namespace CanvasCapture
       get
       {
         // The resource name is the default namespace plus the file name; a missing resource gives
-        // no icon instead of an exception.
-        using (var stream = Assembly.GetExecutingAssembly()
-                   .GetManifestResourceStream("CanvasCapture.icon24.png"))
-        {
-          return stream == null ? null : new Bitmap(stream);
-        }
+        // no icon instead of an exception. The stream stays open, as the bitmap reads from it for as
+        // long as the bitmap lives.
+        var stream = Assembly.GetExecutingAssembly()
+            .GetManifestResourceStream("CanvasCapture.icon24.png");
+        return stream == null ? null : new Bitmap(stream);
       }
     }
   }
