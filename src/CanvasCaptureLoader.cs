@@ -72,27 +72,27 @@ namespace CanvasCapture
         return;
       }
 
-      var stale = new List<KeyValuePair<Version, string>>();
+      var others = new List<KeyValuePair<Version, string>>();
       foreach (var folder in Directory.GetDirectories(parent))
       {
         var version = VersionOf(Path.GetFileName(folder));
         if (version != null && version != own)
-          stale.Add(new KeyValuePair<Version, string>(version, folder));
+          others.Add(new KeyValuePair<Version, string>(version, folder));
       }
 
       // Oldest first, so each result is reported in version order; newer versions are only
       // reported and kept, never removed.
-      foreach (var old in stale.OrderBy(pair => pair.Key))
+      foreach (var other in others.OrderBy(pair => pair.Key))
       {
-        var name = Path.GetFileName(old.Value);
-        if (old.Key > own)
+        var name = Path.GetFileName(other.Value);
+        if (other.Key > own)
         {
           Say("version {0} is also installed, restart Rhino to use it", name);
           continue;
         }
         try
         {
-          Directory.Delete(old.Value, true);
+          Directory.Delete(other.Value, true);
           Say("removed old version {0}, it is what made Grasshopper warn about two files with the same name", name);
           continue;
         }
@@ -105,14 +105,14 @@ namespace CanvasCapture
         {
           // Renaming the loader keeps Grasshopper from loading that copy even while its files are
           // locked.
-          var gha = Path.Combine(old.Value, "CanvasCaptureLoader.gha");
+          var gha = Path.Combine(other.Value, "CanvasCaptureLoader.gha");
           if (File.Exists(gha))
             File.Move(gha, gha + ".old");
           Say("could not delete old version {0} yet, it is disabled and goes on the next start", name);
         }
         catch (Exception)
         {
-          Say("old version {0} could not be removed. Close Rhino and delete {1}", name, old.Value);
+          Say("old version {0} could not be removed. Close Rhino and delete {1}", name, other.Value);
         }
       }
     }
